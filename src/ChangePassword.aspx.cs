@@ -79,13 +79,12 @@ namespace SqlEntManager
 					}
 					
 					Response.Write(MsgHandlers.DisplayMessage("<h2>Password changed</h2><br><Br><a href=\"javascript: window.close();\">Click Here to Close</a>"));
-					Response.End();
 				}
 				catch(Exception exc)
 				{
 					Response.Write(MsgHandlers.DisplayError(exc));
-					Response.End();
 				}
+				Response.End();
 			}
 		}
 	}

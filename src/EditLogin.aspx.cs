@@ -117,6 +117,10 @@ namespace SqlEntManager
 
 		protected void btnSaveLogin_Click(object sender, System.EventArgs e)
 		{
+			// Save the database and language shown, changed or not
+			cboDBNames_SelectedIndexChanged(sender, e);
+			cboLanguages_SelectedIndexChanged(sender, e);
+
 			SqlDBHandler myCon = (SqlDBHandler)Session["SqlDBHandler"];
 			try
 			{
@@ -141,7 +145,7 @@ namespace SqlEntManager
 				{
 					myCon.ExecNonQuery("exec sp_defaultlanguage '" + EscapeSql(this.LoginName) + "', '" + EscapeSql(this.Language) + "'");
 				}
-				this.Page.RegisterClientScriptBlock( "frameTargetSet", "<SCRIPT language=JavaScript>\nparent.frames[\"MainFrame\"].location = 'logins.aspx';\n</SCRIPT>" );
+				this.Page.RegisterClientScriptBlock( "frameTargetSet", "<SCRIPT language=JavaScript>\nparent.frames[\"MainFrame\"].location = 'Logins.aspx';\n</SCRIPT>" );
 			}
 			catch (Exception ex)
 			{

@@ -23,6 +23,7 @@ namespace SqlEntManager
 		{
 			sStoredProc = Request["SP"].ToString();
 
+			if (!IsPostBack)
 			if (sStoredProc.Length > 0)
 			{
 

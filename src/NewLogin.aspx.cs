@@ -78,6 +78,10 @@ namespace SqlEntManager
 				// Create strings to hold the commands we're going to run
 				string myComm = null;
 
+				// Save the database and language shown, changed or not
+				cboDBNames_SelectedIndexChanged(sender, e);
+				cboLanguages_SelectedIndexChanged(sender, e);
+
 				// Open database connection
 				SqlDBHandler myCon = (SqlDBHandler)Session["SqlDBHandler"];
 				try
@@ -98,7 +102,7 @@ namespace SqlEntManager
 							myCon.ExecNonQuery("exec sp_addsrvrolemember '" + EscapeSql(this.LoginName) + "', '" + EscapeSql(cb.Value.ToString()) + "'");
 						}
 					}
-					this.Page.RegisterClientScriptBlock( "frameTargetSet", "<SCRIPT language=JavaScript>\nparent.frames[\"MainFrame\"].location = 'logins.aspx';\n</SCRIPT>" );
+					this.Page.RegisterClientScriptBlock( "frameTargetSet", "<SCRIPT language=JavaScript>\nparent.frames[\"MainFrame\"].location = 'Logins.aspx';\n</SCRIPT>" );
 				}
 				catch(Exception ex)
 				{

@@ -228,7 +228,7 @@ namespace SqlEntManager
 						CheckBox chkPK = (CheckBox)dlFields.Controls[0].FindControl("chkPKFR");
 						DropDownList cboType = (DropDownList)dlFields.Controls[0].FindControl("cboTypeFR");
 						TextBox txtLength = (TextBox)dlFields.Controls[0].FindControl("txtLengthFR");
-						TextBox txtPercision = (TextBox)dlFields.Controls[0].FindControl("txtPercisionFR");
+						TextBox txtPercision = (TextBox)dlFields.Controls[0].FindControl("txtPrecisionFR");
 						TextBox txtScale = (TextBox)dlFields.Controls[0].FindControl("txtScaleFR");
 						CheckBox chkNull = (CheckBox)dlFields.Controls[0].FindControl("chkNullFR");
 						TextBox txtDF = (TextBox)dlFields.Controls[0].FindControl("txtDefaultFR");
