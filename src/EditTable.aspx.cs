@@ -91,6 +91,8 @@ namespace SqlEntManager
 								((DropDownList)c).Items[i].Selected = false;
 							}
 						}
+						// Bound once: the item's own DataBind must not bind the list again and lose the selection
+						((DropDownList)c).DataSource = null;
 					}
 				}
 			}

@@ -141,7 +141,7 @@ namespace SqlEntManager
 		/* The state of a right: GRANT, REVOKE (denied) or EMPTY. */
 		private static string PermissionColumn(int iAction, string sName)
 		{
-			return "COALESCE((SELECT CASE MAX(p.protecttype) WHEN 205 THEN 'GRANT' ELSE 'REVOKE' END FROM sysprotects p " +
+			return "COALESCE((SELECT CASE MAX(p.protecttype) WHEN 205 THEN 'GRANT' WHEN 206 THEN 'REVOKE' END FROM sysprotects p " +
 				"WHERE p.id = o.id AND p.uid = u.uid AND p.action = " + iAction + "), 'EMPTY') AS [" + sName + "]";
 		}
 

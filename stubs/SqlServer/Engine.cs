@@ -201,8 +201,10 @@ INSERT INTO syslanguages VALUES (0, 'mdy', 7, 'us_english', 'English', 'January,
         }
         catch (SqliteException e)
         {
-            var missing = Regex.Match(e.Message, @"no such (?:table|view): (?:\w+\.)?(\S+)");
-            throw missing.Success ? new SqlError(208, $"Invalid object name '{missing.Groups[1].Value}'.") : new SqlError(50000, e.Message.Replace("SQLite Error", "Error"));
+            var missing = Regex.Match(e.Message, @"no such (?:table|view): (?:\w+\.)?([^'\s]+)");
+            var syntax = Regex.Match(e.Message, "near \"(.*?)\": syntax error");
+            throw missing.Success ? new SqlError(208, $"Invalid object name '{missing.Groups[1].Value}'.")
+                : syntax.Success ? new SqlError(102, $"Incorrect syntax near '{syntax.Groups[1].Value}'.") : new SqlError(50000, e.Message.Replace("SQLite Error", "Error"));
         }
     }
 
