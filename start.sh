@@ -8,7 +8,6 @@ ROOT=$PWD
 WEB_PORT=${WEB_PORT:-8080} SQL_PORT=${SQL_PORT:-1433} FCGI_PORT=${FCGI_PORT:-9000}
 DATA_DIR=${DATA_DIR:-$ROOT/data} SA_PASSWORD=${SA_PASSWORD:-Passw0rd}
 RUN=$(mktemp -d /tmp/sqlentmanager.XXXXXX)
-export MONO_IOMAP=all
 
 [ -n "$NO_BUILD" ] || {
 	dotnet build src/SqlEntManager.csproj -nologo -v q

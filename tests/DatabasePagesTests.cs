@@ -14,7 +14,7 @@ public class DatabasePagesTests(ConsoleHost host)
         browser.Connect();
         browser.Query($"CREATE DATABASE [{name}]");
         browser.Connect(name);
-        foreach (var sql in statements) Assert.DoesNotContain("SQL Server Error", browser.Query(sql));
+        foreach (var sql in statements) Assert.DoesNotContain("Source: Core", browser.Query(sql));
         return browser;
     }
 

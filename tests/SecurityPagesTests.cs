@@ -16,7 +16,7 @@ public class SecurityPagesTests(ConsoleHost host)
         browser.Query($"exec sp_addlogin '{user}', 'pw'");
         browser.Connect(database);
         foreach (var sql in new[] { "CREATE TABLE [t1] ([a] [int] NULL)", "CREATE VIEW [v1] AS SELECT a FROM t1", "CREATE PROCEDURE [p1] AS SELECT 1" })
-            Assert.DoesNotContain("SQL Server Error", browser.Query(sql));
+            Assert.DoesNotContain("Source: Core", browser.Query(sql));
         browser.Query($"exec sp_grantdbaccess '{user}'");
         return browser;
     }
@@ -50,22 +50,22 @@ public class SecurityPagesTests(ConsoleHost host)
         var browser = WithUser("perms", "pam");
         browser.Get("UserPermissions.aspx?UserName=pam");
         Assert.All(States(browser), s => Assert.EndsWith("=unchecked", s));
-        browser.ClickImage("dlPermissions$ctl03$ibtnSelect");
-        browser.ClickImage("dlPermissions$ctl03$ibtnInsert");
-        browser.ClickImage("dlPermissions$ctl03$ibtnInsert");
+        browser.ClickImage("dlPermissions$ctl02$ibtnSelect");
+        browser.ClickImage("dlPermissions$ctl02$ibtnInsert");
+        browser.ClickImage("dlPermissions$ctl02$ibtnInsert");
         browser.ClickImage("dlPermissions$ctl01$ibtnExecute");
-        browser.ClickImage("dlPermissions$ctl02$ibtnUpdate");
-        browser.ClickImage("dlPermissions$ctl02$ibtnUpdate");
-        browser.ClickImage("dlPermissions$ctl02$ibtnUpdate");
+        browser.ClickImage("dlPermissions$ctl03$ibtnUpdate");
+        browser.ClickImage("dlPermissions$ctl03$ibtnUpdate");
+        browser.ClickImage("dlPermissions$ctl03$ibtnUpdate");
         var chosen = States(browser);
         browser.Click("btnSave");
         Assert.Equal("EditUser.aspx?User=pam", browser.MainFrameTarget);
         browser.Get("UserPermissions.aspx?UserName=pam");
         Assert.Equal(chosen, States(browser));
         Assert.Contains("ctl01$ibtnExecute=checked", chosen);
-        Assert.Contains("ctl03$ibtnSelect=checked", chosen);
-        Assert.Contains("ctl03$ibtnInsert=redx", chosen);
-        Assert.Contains("ctl02$ibtnUpdate=unchecked", chosen);
+        Assert.Contains("ctl02$ibtnSelect=checked", chosen);
+        Assert.Contains("ctl02$ibtnInsert=redx", chosen);
+        Assert.Contains("ctl03$ibtnUpdate=unchecked", chosen);
     }
 
     [Fact]

@@ -76,7 +76,7 @@ public class ServerPagesTests(ConsoleHost host)
         browser.Get("EditLogin.aspx?LoginName=ed");
         Assert.Equal(new[] { "diskadmin" }, browser.Ticked("chkRoles"));
         Assert.Equal(new[] { "master", "Deutsch" }, browser.Selected());
-        browser.Post(new() { ["chkRoles$1"] = "securityadmin", ["cboLanguages"] = "British" }, null, "chkRoles$5");
+        browser.Post(new() { ["chkRoles$1"] = "securityadmin", ["cboLanguages"] = "British", ["btnSaveLogin"] = "Save" }, null, "chkRoles$5");
         Assert.Equal("Logins.aspx", browser.MainFrameTarget);
         browser.Get("EditLogin.aspx?LoginName=ed");
         Assert.Equal(new[] { "securityadmin" }, browser.Ticked("chkRoles"));
