@@ -132,12 +132,8 @@ INSERT INTO syslanguages VALUES (0, 'mdy', 7, 'us_english', 'English', 'January,
     }
 
     /* The system tables of a new master or database, owned by the login given. */
-    static void Schema(SqliteConnection c, string sql, string login, string password = "")
-    {
-        using var cmd = Command(c, null, sql, new object[] { login, password });
-        cmd.CommandText = sql.Replace("@login", "@p0").Replace("@password", "@p1");
-        cmd.ExecuteNonQuery();
-    }
+    static void Schema(SqliteConnection c, string sql, string login, string password = "") =>
+        Run(c, null, sql.Replace("@login", "@p0").Replace("@password", "@p1"), login, password);
 
     int Exec(Conn c, string sql, params object[] args) => Run(c.Sql, c, sql, args);
     object Scalar(Conn c, string sql, params object[] args) { using var cmd = Command(c.Sql, c, sql, args); return cmd.ExecuteScalar(); }
