@@ -56,13 +56,13 @@ namespace SqlEntManager
 							else
 							{
 								dt = sqlDBHandler.ExecDT("exec sp_helprolemember '" + Quote(item.Value.ToString()) + "'");
-								if(dt.Rows.Count > 0)
+								foreach (DataRow member in dt.Rows)
 								{
-									if(string.Compare(dt.Rows[0]["MemberName"].ToString(), m_sUserName, true) == 0)
+									if(string.Compare(member["MemberName"].ToString(), m_sUserName, true) == 0)
 									{
 										item.Selected = true;
 									}
-									else if(string.Compare(dt.Rows[0]["MemberName"].ToString(), "public", true) == 0)
+									else if(string.Compare(member["MemberName"].ToString(), "public", true) == 0)
 									{
 										item.Selected = true;
 										lchkRoles.Attributes.Add("onClick", "javascript: alert('Members cannot be dropped from 'public''); return false; \"");

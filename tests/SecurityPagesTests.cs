@@ -32,6 +32,8 @@ public class SecurityPagesTests(ConsoleHost host)
     public void A_users_roles_are_ticked_saved_and_shown_again()
     {
         var browser = WithUser("roles", "rob");
+        browser.Query("exec sp_grantdbaccess 'sa', 'abe'");
+        browser.Query("exec sp_addrolemember 'db_datareader', 'abe'");
         browser.Get("EditUser.aspx?user=rob");
         Assert.Equal(new[] { "public" }, browser.Ticked("lchkRoles"));
         browser.Post(new() { ["lchkRoles$6"] = "db_datareader", ["lchkRoles$7"] = "db_datawriter", ["btnSave"] = "Save" });
