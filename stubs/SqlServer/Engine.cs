@@ -169,11 +169,11 @@ INSERT INTO syslanguages VALUES (0, 'mdy', 7, 'us_english', 'English', 'January,
     {
         using var master = OpenFile("master");
         var m = new Conn { Db = "master", Sql = master };
-        var stored = Scalar(m, "SELECT password FROM syslogins WHERE name = @p0", login);
-        if (stored == null || (string)stored != password) throw new SqlError(18456, $"Login failed for user '{login}'.");
-        if (string.IsNullOrEmpty(db)) db = (string)Scalar(m, "SELECT dbname FROM syslogins WHERE name = @p0", login);
+        var row = Query(m, "SELECT name, password, dbname FROM syslogins WHERE name = @p0", login).Rows.FirstOrDefault();
+        if (row == null || (string)row[1] != password) throw new SqlError(18456, $"Login failed for user '{login}'.");
+        if (string.IsNullOrEmpty(db)) db = (string)row[2];
         string name = Database(m, db) ?? throw new SqlError(4060, $"Cannot open database \"{db}\" requested by the login. The login failed.");
-        return new Conn { Login = (string)Scalar(m, "SELECT name FROM syslogins WHERE name = @p0", login), Db = name, Sql = OpenFile(name) };
+        return new Conn { Login = (string)row[0], Db = name, Sql = OpenFile(name) };
     }
 
     string Database(Conn c, string name) => (string)Scalar(c, "SELECT name FROM master.sysdatabases WHERE name = @p0", name);
@@ -333,10 +333,15 @@ INSERT INTO syslanguages VALUES (0, 'mdy', 7, 'us_english', 'English', 'January,
         (long?)Scalar(c, "SELECT id FROM sysobjects WHERE name = @p0" + (types != null ? " AND xtype IN (" + types + ")" : ""), name)
         ?? throw new SqlError(15009, $"The object '{name}' does not exist in database '{c.Db}'.");
 
+    void NewObjectName(Conn c, string name)
+    {
+        if (Scalar(c, "SELECT 1 FROM sysobjects WHERE name = @p0", name) != null) throw new SqlError(2714, $"There is already an object named '{name}' in the database.");
+    }
+
     /* CREATE TABLE as SQL Server takes it: the types unbracketed, IDENTITY kept in the declared type and numbered by a trigger. */
     List<Result> CreateTable(Conn c, string name, string body)
     {
-        if (Scalar(c, "SELECT 1 FROM sysobjects WHERE name = @p0", name) != null) throw new SqlError(2714, $"There is already an object named '{name}' in the database.");
+        NewObjectName(c, name);
         body = Regex.Replace(Translate(body), @"(\[[^\]]+\]\s*)\[(\w+)\]", "$1$2");
         var identities = Regex.Matches(body, @"(\[[^\]]+\])\s*\w+\s*(?:\(\s*\d+\s*(?:,\s*\d+\s*)?\))?\s*IDENTITY\s*\(\s*(-?\d+)\s*,\s*(-?\d+)\s*\)", IC).ToList();
         body = Regex.Replace(body, @"IDENTITY\s*\(\s*(-?\d+)\s*,\s*(-?\d+)\s*\)(\s*NOT\s+NULL)?", "identity($1,$2)", IC);
@@ -353,7 +358,7 @@ INSERT INTO syslanguages VALUES (0, 'mdy', 7, 'us_english', 'English', 'January,
 
     List<Result> CreateModule(Conn c, string type, string name, string rest, string text)
     {
-        if (Scalar(c, "SELECT 1 FROM sysobjects WHERE name = @p0", name) != null) throw new SqlError(2714, $"There is already an object named '{name}' in the database.");
+        NewObjectName(c, name);
         if (type == "V")
         {
             var select = Regex.Match(rest, @"^(?:\([^)]*\)\s*)?AS\s+(.*)$", IC);

@@ -68,7 +68,7 @@ class TdsWriter
         U8(token); U16(status); U16(0xC1); I64(rows);
     }
 
-    static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
+    public static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
 
     /* COLMETADATA and ROW tokens of a result set; a column is int, bit, float or nvarchar. */
     public void Result(Result r)
@@ -259,7 +259,7 @@ class TdsSession
             return;
         }
         w.EnvChange(1, conn.Db, "master");
-        w.EnvChange(7, new byte[] { 0x09, 0x04, 0xD0, 0x00, 0x34 }, Array.Empty<byte>());
+        w.EnvChange(7, TdsWriter.Collation, Array.Empty<byte>());
         w.EnvChange(4, "4096", "4096");
         w.Token(0xAD, t =>
         {
