@@ -50,11 +50,11 @@ public class DatabasePagesTests(ConsoleHost host)
         browser.Post(new() { ["dlFields$ctl00$cboTypeFR"] = "106" }, "dlFields$ctl00$cboTypeFR");
         browser.Post(new()
         {
-            ["txtTableName"] = "prices", ["dlFields$ctl00$txtNameFR"] = "amount", ["dlFields$ctl00$txtPrecisionFR"] = "10", ["dlFields$ctl00$txtScaleFR"] = "2",
-            ["dlFields$ctl01$txtColName"] = "note", ["btnSave"] = "Save"
+            ["txtTableName"] = "prices", ["dlFields$ctl00$txtNameFR"] = "amount", ["dlFields$ctl00$txtPrecisionFR"] = "10", ["dlFields$ctl00$txtScaleFR"] = "2", ["btnSave"] = "Save"
         });
         Assert.Equal("TableProperties.aspx?Table=prices", browser.MainFrameTarget);
-        Assert.Contains("decimal(10,2)", browser.Query("select sql from sqlite_master where name = 'prices'"));
+        Assert.Contains(">prices</a>", browser.Get("ListTables.aspx"));
+        Assert.Matches(@"<td>amount</td><td>decimal</td><td>10</td><td>\d+</td><td>2</td>", Regex.Replace(browser.Query("exec sp_columns prices"), @"\s+", ""));
     }
 
     [Fact]
@@ -111,6 +111,8 @@ public class DatabasePagesTests(ConsoleHost host)
         browser.Post(new() { ["txtView"] = "CREATE VIEW [stock] AS SELECT title, qty FROM items", ["btnSave"] = "Save" });
         browser.Get("EditView.aspx?View=stock");
         Assert.Contains("Incorrect syntax near 'SELEC'.", browser.Post(new() { ["txtView"] = "CREATE VIEW [stock] AS SELEC", ["btnSave"] = "Save" }));
+        browser.Get("EditView.aspx?View=stock");
+        Assert.Contains("Invalid column name 'cost'.", browser.Post(new() { ["txtView"] = "CREATE VIEW [stock] AS SELECT cost FROM items", ["btnSave"] = "Save" }));
         Assert.Contains("<td>Pen</td><td>5</td>", Regex.Replace(browser.Query("select * from stock"), @"\s+", ""));
     }
 

@@ -199,7 +199,9 @@ INSERT INTO syslanguages VALUES (0, 'mdy', 7, 'us_english', 'English', 'January,
         {
             var missing = Regex.Match(e.Message, @"no such (?:table|view): (?:\w+\.)?([^'\s]+)");
             var syntax = Regex.Match(e.Message, "near \"(.*?)\": syntax error");
+            var column = Regex.Match(e.Message, @"no such column: (?:\w+\.)?([^'\s]+)");
             throw missing.Success ? new SqlError(208, $"Invalid object name '{missing.Groups[1].Value}'.")
+                : column.Success ? new SqlError(207, $"Invalid column name '{column.Groups[1].Value}'.")
                 : syntax.Success ? new SqlError(102, $"Incorrect syntax near '{syntax.Groups[1].Value}'.") : new SqlError(50000, e.Message.Replace("SQLite Error", "Error"));
         }
     }
@@ -338,11 +340,11 @@ INSERT INTO syslanguages VALUES (0, 'mdy', 7, 'us_english', 'English', 'January,
         if (Scalar(c, "SELECT 1 FROM sysobjects WHERE name = @p0", name) != null) throw new SqlError(2714, $"There is already an object named '{name}' in the database.");
     }
 
-    /* CREATE TABLE as SQL Server takes it: the types unbracketed, IDENTITY kept in the declared type and numbered by a trigger. */
+    /* CREATE TABLE as SQL Server takes it: one trailing comma, the types unbracketed, IDENTITY kept in the declared type and numbered by a trigger. */
     List<Result> CreateTable(Conn c, string name, string body)
     {
         NewObjectName(c, name);
-        body = Regex.Replace(Translate(body), @"(\[[^\]]+\]\s*)\[(\w+)\]", "$1$2");
+        body = Regex.Replace(Regex.Replace(Translate(body), @",\s*$", ""), @"(\[[^\]]+\]\s*)\[(\w+)\]", "$1$2");
         var identities = Regex.Matches(body, @"(\[[^\]]+\])\s*\w+\s*(?:\(\s*\d+\s*(?:,\s*\d+\s*)?\))?\s*IDENTITY\s*\(\s*(-?\d+)\s*,\s*(-?\d+)\s*\)", IC).ToList();
         body = Regex.Replace(body, @"IDENTITY\s*\(\s*(-?\d+)\s*,\s*(-?\d+)\s*\)(\s*NOT\s+NULL)?", "identity($1,$2)", IC);
         Exec(c, $"CREATE TABLE {Quote(name)} ({body})");
@@ -356,6 +358,7 @@ INSERT INTO syslanguages VALUES (0, 'mdy', 7, 'us_english', 'English', 'January,
         return None();
     }
 
+    /* A view is read once, for no rows, so that a missing table or column refuses it as SQL Server does. */
     List<Result> CreateModule(Conn c, string type, string name, string rest, string text)
     {
         NewObjectName(c, name);
@@ -364,6 +367,8 @@ INSERT INTO syslanguages VALUES (0, 'mdy', 7, 'us_english', 'English', 'January,
             var select = Regex.Match(rest, @"^(?:\([^)]*\)\s*)?AS\s+(.*)$", IC);
             if (!select.Success) throw new SqlError(156, "Incorrect syntax near the keyword 'AS'.");
             Exec(c, $"CREATE VIEW {Quote(name)} AS {Translate(select.Groups[1].Value)}");
+            try { Query(c, $"SELECT * FROM {Quote(name)} WHERE 0"); }
+            catch (SqliteException) { Exec(c, $"DROP VIEW {Quote(name)}"); throw; }
         }
         Exec(c, "INSERT INTO sysobjects (name, xtype, uid, crdate) VALUES (@p0, @p1, 1, datetime('now'))", name, type);
         Exec(c, "INSERT INTO syscomments VALUES (last_insert_rowid(), @p0)", text);
