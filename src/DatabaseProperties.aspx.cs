@@ -86,6 +86,8 @@ namespace SqlEntManager
 			}
 			catch(Exception ex)
 			{
+				// The database stays: so does its context
+				sqlHandler.Catalog = sDb;
 				Response.Write(MsgHandlers.DisplayError(ex));
 				Response.End();
 			}

@@ -9,10 +9,10 @@
 			<b>Databases</b>
 			<asp:DataList id="dlDatabases" runat="server" OnItemCommand="OnItemCommand">
 				<ItemTemplate>
-					<asp:LinkButton id="lbtnDatabase" runat="server" CommandArgument='<%# DataBinder.Eval(Container.DataItem, "name") %>' Text='<%# DataBinder.Eval(Container.DataItem, "name") %>'></asp:LinkButton>
+					<asp:LinkButton id="lbtnDatabase" runat="server" CommandArgument='<%# DataBinder.Eval(Container.DataItem, "name") %>' Text='<%# HttpUtility.HtmlEncode(DataBinder.Eval(Container.DataItem, "name").ToString()) %>'></asp:LinkButton>
 				</ItemTemplate>
 				<SelectedItemTemplate>
-					<b><%# DataBinder.Eval(Container.DataItem, "name") %></b>
+					<b><%# HttpUtility.HtmlEncode(DataBinder.Eval(Container.DataItem, "name").ToString()) %></b>
 				</SelectedItemTemplate>
 			</asp:DataList>
 			<br>

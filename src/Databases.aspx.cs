@@ -22,15 +22,17 @@ namespace SqlEntManager
 		{
             if (!IsPostBack)
             {
+                // A new list on each load; its postbacks use the same list
+                HttpContext.Current.Cache.Remove(DATABASES_DATASET_CACHE_KEY + Session.SessionID);
                 dlDatabases.DataSource = GetDatabases();
                 dlDatabases.DataBind();
             }
 		}
 
-        /* Enumerates the Databases with sp_helpdb, keeping the result in the cache for 5 minutes. */
+        /* Enumerates the Databases with sp_helpdb, keeping the session's result in the cache for 5 minutes. */
         private DataTable GetDatabases()
         {
-            DataTable oDatabases = (DataTable)HttpContext.Current.Cache[DATABASES_DATASET_CACHE_KEY];
+            DataTable oDatabases = (DataTable)HttpContext.Current.Cache[DATABASES_DATASET_CACHE_KEY + Session.SessionID];
 
             if (oDatabases == null)
             {
@@ -46,7 +48,7 @@ namespace SqlEntManager
                 }
 
                 // Insert the Databases into the Cache
-                HttpContext.Current.Cache.Add(DATABASES_DATASET_CACHE_KEY,     // Add the variable to the cache
+                HttpContext.Current.Cache.Add(DATABASES_DATASET_CACHE_KEY + Session.SessionID,     // Add the session's variable to the cache
                                                 (DataTable)oDatabases,         // attach the datatable
                                                 null,                          // no dependencies
                                                 DateTime.Now.AddMinutes(5),    // Cached for 5 mins.
@@ -67,7 +69,7 @@ namespace SqlEntManager
             dlDatabases.SelectedIndex = e.Item.ItemIndex;
             dlDatabases.DataSource = GetDatabases();
             dlDatabases.DataBind();
-            Page.RegisterClientScriptBlock("frameTargetSet", "<SCRIPT language=JavaScript>\nparent.frames[\"MainFrame\"].location = 'SetDatabase.aspx?Catalog=" + e.CommandArgument.ToString() + "';\n</SCRIPT>");
+            Page.RegisterClientScriptBlock("frameTargetSet", "<SCRIPT language=JavaScript>\nparent.frames[\"MainFrame\"].location = 'SetDatabase.aspx?Catalog=" + HttpUtility.UrlEncode(e.CommandArgument.ToString()).Replace("'", "%27") + "';\n</SCRIPT>");
         }
 
         /* When one of the serverwide admin items is clicked */

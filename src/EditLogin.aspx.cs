@@ -33,7 +33,7 @@ namespace SqlEntManager
 
 			if (!this.Page.IsPostBack)
 			{
-				string scriptString = "window.open('ChangePassword.aspx?LoginName=" + EncodeQueryValue(this.LoginName) + "', '', 'width=450, height=330'); passwordWin.focus();";
+				string scriptString = "var passwordWin = window.open('ChangePassword.aspx?LoginName=" + EncodeQueryValue(this.LoginName) + "', '', 'width=450, height=330'); passwordWin.focus();";
 				btnChngPassword.Attributes.Add("onclick", scriptString);
 
 				SqlDBHandler myCon = (SqlDBHandler)Session["SqlDBHandler"];

@@ -58,6 +58,8 @@ namespace SqlEntManager
 			catch (Exception innerEx)
 			{
 				exceptionMessage = innerEx.Message;
+				Response.Write(MsgHandlers.DisplayError(innerEx));
+				Response.End();
 			}
 			return columns;
 		}
@@ -131,6 +133,8 @@ namespace SqlEntManager
 			catch (Exception innerEx)
 			{
 				exceptionMessage = innerEx.Message;
+				Response.Write(MsgHandlers.DisplayError(innerEx));
+				Response.End();
 			}
 			return columns;
 		}

@@ -93,6 +93,9 @@ namespace SqlEntManager
 			else if(sDefault.Length > 0)
 			{
 				sOut = sDefault.Substring(1,sDefault.Length-2);
+				// A text default is shown as its value, as it is inserted
+				if(sOut.Length > 1 && sOut.StartsWith("'") && sOut.EndsWith("'"))
+					sOut = sOut.Substring(1,sOut.Length-2).Replace("''","'");
 			}
 			return sOut;
 		}
@@ -121,6 +124,7 @@ namespace SqlEntManager
 		{
 			string sFields = null;
 			string sValues = null;
+			System.Collections.ArrayList alValues = new System.Collections.ArrayList();
 			SqlDBHandler sqlHandler = (SqlDBHandler)Session["SqlDBHandler"];
 			
 			foreach (DataListItem di in dlInsertData.Items)
@@ -141,7 +145,9 @@ namespace SqlEntManager
 							}
 							
 							sFields += QuoteName(((Label)di.FindControl("lblColName")).Text);
-							sValues += ((TextBox)c).Text;
+							// Each value, without the blanks around it, is a parameter; an empty box is NULL
+							sValues += "@p" + alValues.Count;
+							alValues.Add(((TextBox)c).Text.Trim().Length > 0 ? (object)((TextBox)c).Text.Trim() : DBNull.Value);
 						}
 					}
 				}	
@@ -152,8 +158,8 @@ namespace SqlEntManager
 
 			try
 			{
-				sqlHandler.ExecNonQuery("insert into " + QuoteName(Request["Table"].ToString()) + " (" + sFields + ") values (" + sValues + ")");
-				this.Page.RegisterClientScriptBlock("frameTargetSet","<SCRIPT language=JavaScript>\nparent.frames[\"MainFrame\"].location = 'TableProperties.aspx?Table=" + Request["Table"].ToString() + "';\n</SCRIPT>");
+				sqlHandler.ExecNonQuery("insert into " + QuoteName(Request["Table"].ToString()) + " (" + sFields + ") values (" + sValues + ")", alValues.ToArray());
+				this.Page.RegisterClientScriptBlock("frameTargetSet","<SCRIPT language=JavaScript>\nparent.frames[\"MainFrame\"].location = 'TableProperties.aspx?Table=" + HttpUtility.UrlEncode(Request["Table"].ToString()).Replace("'", "%27") + "';\n</SCRIPT>");
 			}
 			catch(Exception ex)
 			{

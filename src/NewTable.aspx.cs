@@ -83,6 +83,8 @@ namespace SqlEntManager
 			catch(Exception e)
 			{
 				sTest = e.Message;
+				Response.Write(MsgHandlers.DisplayError(e));
+				Response.End();
 			}
 			return dt;
 		}
@@ -188,6 +190,12 @@ namespace SqlEntManager
 			}
 		}
 
+		/* Wraps a name in brackets so it can be used as an identifier in a statement. */
+		private static string QuoteName(string sName)
+		{
+			return "[" + sName.Replace("]","]]") + "]";
+		}
+
 		#region Web Form Designer generated code
 		override protected void OnInit(EventArgs e)
 		{
@@ -216,7 +224,7 @@ namespace SqlEntManager
 	
 				try
 				{
-					string query = "CREATE TABLE " + txtTableName.Text + " (";
+					string query = "CREATE TABLE " + QuoteName(txtTableName.Text) + " (";
 					string sFields = null;
 					string sConst = null;
 					string sText = " ON [PRIMARY]";
@@ -241,7 +249,7 @@ namespace SqlEntManager
 							case 108:	//numeric
 							case 106:	//decimal
 								{
-									sFields += "[" + txtName.Text + "] [" + cboType.SelectedItem.Text + "](" + txtPercision.Text + "," + txtScale.Text + ")" ;
+									sFields += QuoteName(txtName.Text) + " [" + cboType.SelectedItem.Text + "](" + Convert.ToInt32(txtPercision.Text) + "," + Convert.ToInt32(txtScale.Text) + ")" ;
 									break;
 								}
 							case 165:	//varbinary
@@ -251,18 +259,18 @@ namespace SqlEntManager
 							case 231:	//nvarchar
 							case 239:	//nchar
 								{
-									sFields += "[" + txtName.Text + "] [" + cboType.SelectedItem.Text + "] (" + txtLength.Text + ") ";
+									sFields += QuoteName(txtName.Text) + " [" + cboType.SelectedItem.Text + "] (" + Convert.ToInt32(txtLength.Text) + ") ";
 									break;
 								}
 							default:
 								{
-									sFields += "[" + txtName.Text + "] [" + cboType.SelectedItem.Text + "] " ;
+									sFields += QuoteName(txtName.Text) + " [" + cboType.SelectedItem.Text + "] " ;
 									break;
 								}
 
 						}						
 						if(chkId.Checked)
-							sFields += " IDENTITY (" + txtSeed.Text + "," + txtIncrement.Text + ") NOT NULL "; 
+							sFields += " IDENTITY (" + Convert.ToInt32(txtSeed.Text) + "," + Convert.ToInt32(txtIncrement.Text) + ") NOT NULL "; 
 						else
 						{
 							if(chkNull.Checked)
@@ -271,7 +279,7 @@ namespace SqlEntManager
 								sFields += " NOT NULL ";
 	
 							if(txtDF.Text.Length>0)
-								sFields += " CONSTRAINT [DF_" + txtTableName.Text + "_" + txtName.Text + "] DEFAULT (" + txtDF.Text + ") ";
+								sFields += " CONSTRAINT " + QuoteName("DF_" + txtTableName.Text + "_" + txtName.Text) + " DEFAULT (" + txtDF.Text + ") ";
 						}
 					}
 	
@@ -304,14 +312,15 @@ namespace SqlEntManager
 									{
 										case 34:	//image
 											{
-												sText += " TEXTIMAGE_ON [PRIMARY]";
-												sConst += "[" + txtColName.Text + "] [" + cboType.SelectedItem.Text + "] ";
+												if(sText.IndexOf("TEXTIMAGE_ON") == -1)
+													sText += " TEXTIMAGE_ON [PRIMARY]";
+												sConst += QuoteName(txtColName.Text) + " [" + cboType.SelectedItem.Text + "] ";
 												break;
 											}
 										case 108:	//numeric
 										case 106:	//decimal
 											{
-												sConst += "[" + txtColName.Text + "] [" + cboType.SelectedItem.Text + "](" + txtPrecision.Text + "," + txtScale.Text + ")" ;
+												sConst += QuoteName(txtColName.Text) + " [" + cboType.SelectedItem.Text + "](" + Convert.ToInt32(txtPrecision.Text) + "," + Convert.ToInt32(txtScale.Text) + ")" ;
 												break;
 											}
 										case 165:	//varbinary
@@ -321,12 +330,12 @@ namespace SqlEntManager
 										case 231:	//nvarchar
 										case 239:	//nchar
 											{
-												sConst += "[" + txtColName.Text + "] [" + cboType.SelectedItem.Text + "] (" + txtLength.Text + ") ";
+												sConst += QuoteName(txtColName.Text) + " [" + cboType.SelectedItem.Text + "] (" + Convert.ToInt32(txtLength.Text) + ") ";
 												break;
 											}
 										default:
 											{
-												sConst += "[" + txtColName.Text + "] [" + cboType.SelectedItem.Text + "] " ;
+												sConst += QuoteName(txtColName.Text) + " [" + cboType.SelectedItem.Text + "] " ;
 												break;
 											}
 
@@ -338,7 +347,7 @@ namespace SqlEntManager
 										sConst += " NOT NULL ";
 
 									if(txtDefault.Text.Length>0)
-										sConst += " CONSTRAINT [DF_" + txtTableName.Text + "_" + txtColName.Text + "] DEFAULT (" + txtDefault.Text + ") ";
+										sConst += " CONSTRAINT " + QuoteName("DF_" + txtTableName.Text + "_" + txtColName.Text) + " DEFAULT (" + txtDefault.Text + ") ";
 								}
 							}
 						}
@@ -351,11 +360,12 @@ namespace SqlEntManager
 						
 					query += sFields + sConst + " ) " + sText;
 					sqlHandler.ExecNonQuery(query);
-					this.Page.RegisterClientScriptBlock("frameTargetSet","<SCRIPT language=JavaScript>\nparent.frames[\"MainFrame\"].location = 'TableProperties.aspx?Table=" + txtTableName.Text + "';\n</SCRIPT>");
+					this.Page.RegisterClientScriptBlock("frameTargetSet","<SCRIPT language=JavaScript>\nparent.frames[\"MainFrame\"].location = 'TableProperties.aspx?Table=" + System.Web.HttpUtility.UrlEncode(txtTableName.Text).Replace("'", "%27") + "';\n</SCRIPT>");
 				}
 				catch(Exception exc)
 				{
-					string sTest = exc.Message;
+					Response.Write(MsgHandlers.DisplayError(exc));
+					Response.End();
 				}
 			}
 		}

@@ -73,11 +73,15 @@ namespace SqlEntManager
 			return oDataSet;
 		}
 
-		public int ExecNonQuery(string sSQL)
+		/* Runs the statement with its values as the parameters @p0, @p1, ... */
+		public int ExecNonQuery(string sSQL, params object[] aValues)
 		{
 			using (SqlConnection oConnection = Open())
 			{
-				return new SqlCommand(sSQL, oConnection).ExecuteNonQuery();
+				SqlCommand oCommand = new SqlCommand(sSQL, oConnection);
+				for (int i = 0; i < aValues.Length; i++)
+					oCommand.Parameters.AddWithValue("@p" + i, aValues[i]);
+				return oCommand.ExecuteNonQuery();
 			}
 		}
 

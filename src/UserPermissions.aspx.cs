@@ -90,15 +90,15 @@ namespace SqlEntManager
                                 {
                                     if (string.Compare("GRANT", sPermissionType, true) == 0)
                                     {
-                                        oSqlDBHandler.ExecNonQuery("grant " + sRight + " on " + sTableName + " to " + QuoteIdentifier(Request["UserName"].ToString()));
+                                        oSqlDBHandler.ExecNonQuery("grant " + sRight + " on " + QuoteIdentifier(sTableName) + " to " + QuoteIdentifier(Request["UserName"].ToString()));
                                     }
                                     else if (string.Compare("REVOKE", sPermissionType, true) == 0)
                                     {
-                                        oSqlDBHandler.ExecNonQuery("deny " + sRight + " on " + sTableName + " to " + QuoteIdentifier(Request["UserName"].ToString()));
+                                        oSqlDBHandler.ExecNonQuery("deny " + sRight + " on " + QuoteIdentifier(sTableName) + " to " + QuoteIdentifier(Request["UserName"].ToString()));
                                     }
                                     else
                                     {
-                                        oSqlDBHandler.ExecNonQuery("revoke " + sRight + " on " + sTableName + " to " + QuoteIdentifier(Request["UserName"].ToString()));
+                                        oSqlDBHandler.ExecNonQuery("revoke " + sRight + " on " + QuoteIdentifier(sTableName) + " to " + QuoteIdentifier(Request["UserName"].ToString()));
                                     }
                                 }
                             }
@@ -108,15 +108,15 @@ namespace SqlEntManager
                                 {
                                     if (string.Compare("GRANT", sPermissionType, true) == 0)
                                     {
-                                        oSqlDBHandler.ExecNonQuery("grant " + sRight + " on " + sTableName + " to " + QuoteIdentifier(Request["UserName"].ToString()));
+                                        oSqlDBHandler.ExecNonQuery("grant " + sRight + " on " + QuoteIdentifier(sTableName) + " to " + QuoteIdentifier(Request["UserName"].ToString()));
                                     }
                                     else if (string.Compare("REVOKE", sPermissionType, true) == 0)
                                     {
-                                        oSqlDBHandler.ExecNonQuery("deny " + sRight + " on " + sTableName + " to " + QuoteIdentifier(Request["UserName"].ToString()));
+                                        oSqlDBHandler.ExecNonQuery("deny " + sRight + " on " + QuoteIdentifier(sTableName) + " to " + QuoteIdentifier(Request["UserName"].ToString()));
                                     }
                                     else
                                     {
-                                        oSqlDBHandler.ExecNonQuery("revoke " + sRight + " on " + sTableName + " to " + QuoteIdentifier(Request["UserName"].ToString()));
+                                        oSqlDBHandler.ExecNonQuery("revoke " + sRight + " on " + QuoteIdentifier(sTableName) + " to " + QuoteIdentifier(Request["UserName"].ToString()));
                                     }
                                 }
                             }
@@ -125,12 +125,14 @@ namespace SqlEntManager
                         }
                     }
                 }
-                Page.RegisterClientScriptBlock("frameTargetSet", "<SCRIPT language=JavaScript>\nparent.frames[\"MainFrame\"].location = 'EditUser.aspx?User=" + Request["UserName"].ToString() + "';\n</SCRIPT>");
+                Page.RegisterClientScriptBlock("frameTargetSet", "<SCRIPT language=JavaScript>\nparent.frames[\"MainFrame\"].location = 'EditUser.aspx?User=" + HttpUtility.UrlEncode(Request["UserName"].ToString()).Replace("'", "%27") + "';\n</SCRIPT>");
             }
 
             catch  (Exception ex)
             {
                 string sError = ex.Message;
+                Response.Write(MsgHandlers.DisplayError(ex));
+                Response.End();
             }
         }
 

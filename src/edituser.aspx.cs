@@ -145,10 +145,10 @@ namespace SqlEntManager
 
 		protected void lchkRoles_SelectedIndexChanged(object sender, System.EventArgs e) 
 		{
-			if(string.Compare(lchkRoles.SelectedItem.Text, "public", true) == 0)
+			if(lchkRoles.SelectedItem != null && string.Compare(lchkRoles.SelectedItem.Text, "public", true) == 0)
 			{
 				this.Page.RegisterClientScriptBlock("AlertPublicChange", "<SCRIPT language=JavaScript>\n" +
-					" alert('Members cannot be dropped from 'public''); return false;\n" +
+					" alert('Members cannot be dropped from \\'public\\'');\n" +
 					" </SCRIPT>");
 			}
 		}

@@ -33,7 +33,7 @@ namespace SqlEntManager
 			strHTML += "<tr><td class=\"TableHeader\" align=\"center\">";
 			strHTML += "<table cellpadding=\"10\" class=\"MainStyle\"><tr><Td align=\"center\">";
 			strHTML += "<img src=\"images/IconCritical.gif\" align=\"left\">";
-			strHTML += "<h2>" + ex.Message + "</h2><br>";
+			strHTML += "<h2>" + HttpUtility.HtmlEncode(ex.Message) + "</h2><br>";
 			strHTML += "Error Code: " + ex.GetHashCode() + "&nbsp;&nbsp;";
 			strHTML += "Source: " + ex.Source + "<br><br>";
 			strHTML += "</td></tr></table>";

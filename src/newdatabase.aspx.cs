@@ -77,8 +77,16 @@ namespace SqlEntManager
 				strSQL += " ON (NAME = N'" + Quote(txtDBName.Text) + "',"; 
 				strSQL += " FILENAME = N'" + Quote(txtDataFile.Text) + "\\" + Quote(txtDBName.Text) + ".mdf' , "; 
 				strSQL += " SIZE = " + CheckSize(this.txtInitSize.Text) + ",";
+				if(this.radRestrict.Checked)
+				{
+					strSQL += " MAXSIZE = " + CheckSize(this.txtMaxSize.Text) + ",";
+				}
 				strSQL += " FILEGROWTH = ";
-				if(this.radInPercent.Checked)
+				if(!this.chkAutoGrow.Checked)
+				{
+					strSQL += "0) ";
+				}
+				else if(this.radInPercent.Checked)
 				{
 					strSQL += CheckSize(this.txtInPercent.Text) + "%) ";
 				}
@@ -89,8 +97,16 @@ namespace SqlEntManager
 
 				strSQL += " LOG ON (NAME = N'" + Quote(this.txtDBName.Text);
 				strSQL += "_log', FILENAME = N'" + Quote(this.txtLogFile.Text) + "\\" + Quote(txtDBName.Text) + "_log.ldf' , ";
+				if(this.radRestrict.Checked)
+				{
+					strSQL += " MAXSIZE = " + CheckSize(this.txtMaxSize.Text) + ",";
+				}
 				strSQL += " FILEGROWTH = ";
-				if(this.radInPercent.Checked)
+				if(!this.chkAutoGrow.Checked)
+				{
+					strSQL += "0) ";
+				}
+				else if(this.radInPercent.Checked)
 				{
 					strSQL += CheckSize(this.txtInPercent.Text) + "%) ";
 				}

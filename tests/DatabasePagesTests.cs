@@ -58,20 +58,37 @@ public class DatabasePagesTests(ConsoleHost host)
     }
 
     [Fact]
+    public void New_table_takes_its_name_as_typed_and_two_image_columns_and_shows_a_failure()
+    {
+        var browser = InNewDatabase("pictures");
+        browser.Get("NewTable.aspx");
+        var table = new Dictionary<string, string> { ["txtTableName"] = "bob's pics", ["dlFields$ctl00$txtNameFR"] = "id", ["dlFields$ctl01$txtColName"] = "front", ["dlFields$ctl02$txtColName"] = "back", ["btnSave"] = "Save" };
+        browser.Post(table);
+        Assert.Equal("TableProperties.aspx?Table=bob%27s+pics", browser.MainFrameTarget);
+        Assert.Matches(@"<td>back</td><td>image</td>", browser.Get("TableProperties.aspx?Table=bob%27s+pics"));
+        browser.Get("NewTable.aspx");
+        Assert.Contains("There is already an object named &#39;bob&#39;s pics&#39;", browser.Post(table));
+    }
+
+    [Fact]
     public void Inserted_rows_are_read_back_on_the_query_page()
     {
         var browser = InNewDatabase("inserts", Items);
         string html = browser.Get("InsertTableData.aspx?Table=items");
         Assert.Contains("value=\"Identity Column\"", html);
         Assert.Equal("5", browser.Fields()["dlInsertData$ctl02$txtValue"]);
-        browser.Post(new() { ["dlInsertData$ctl01$txtValue"] = "'Pen'", ["btnInsert"] = "Insert" });
+        browser.Post(new() { ["dlInsertData$ctl01$txtValue"] = "Pen", ["btnInsert"] = "Insert" });
         Assert.Equal("TableProperties.aspx?Table=items", browser.MainFrameTarget);
         browser.Get("InsertTableData.aspx?Table=items");
-        browser.Post(new() { ["dlInsertData$ctl01$txtValue"] = "'Ink'", ["dlInsertData$ctl02$txtValue"] = "7", ["btnInsert"] = "Insert" });
+        browser.Post(new() { ["dlInsertData$ctl01$txtValue"] = "Ink", ["dlInsertData$ctl02$txtValue"] = "7", ["btnInsert"] = "Insert" });
         html = Regex.Replace(browser.Query("select id, title, qty from items order by id"), @"\s+", "");
         Assert.Contains("<td>1</td><td>Pen</td><td>5</td>", html);
         Assert.Contains("<td>2</td><td>Ink</td><td>7</td>", html);
-        Assert.Contains("Invalid object name 'nothere'.", browser.Query("select * from nothere"));
+        browser.Query("CREATE TABLE [bob's] ([n] [int] NULL)");
+        browser.Get("InsertTableData.aspx?Table=bob's");
+        browser.Post(new() { ["dlInsertData$ctl00$txtValue"] = "1", ["btnInsert"] = "Insert" });
+        Assert.Equal("TableProperties.aspx?Table=bob%27s", browser.MainFrameTarget);
+        Assert.Contains("Invalid object name &#39;nothere&#39;.", browser.Query("select * from nothere"));
     }
 
     [Fact]
@@ -110,9 +127,9 @@ public class DatabasePagesTests(ConsoleHost host)
         Assert.Equal("CREATE VIEW [stock] AS SELECT title FROM items", browser.Fields()["txtView"]);
         browser.Post(new() { ["txtView"] = "CREATE VIEW [stock] AS SELECT title, qty FROM items", ["btnSave"] = "Save" });
         browser.Get("EditView.aspx?View=stock");
-        Assert.Contains("Incorrect syntax near 'SELEC'.", browser.Post(new() { ["txtView"] = "CREATE VIEW [stock] AS SELEC", ["btnSave"] = "Save" }));
+        Assert.Contains("Incorrect syntax near &#39;SELEC&#39;.", browser.Post(new() { ["txtView"] = "CREATE VIEW [stock] AS SELEC", ["btnSave"] = "Save" }));
         browser.Get("EditView.aspx?View=stock");
-        Assert.Contains("Invalid column name 'cost'.", browser.Post(new() { ["txtView"] = "CREATE VIEW [stock] AS SELECT cost FROM items", ["btnSave"] = "Save" }));
+        Assert.Contains("Invalid column name &#39;cost&#39;.", browser.Post(new() { ["txtView"] = "CREATE VIEW [stock] AS SELECT cost FROM items", ["btnSave"] = "Save" }));
         Assert.Contains("<td>Pen</td><td>5</td>", Regex.Replace(browser.Query("select * from stock"), @"\s+", ""));
     }
 

@@ -71,6 +71,23 @@ public class SecurityPagesTests(ConsoleHost host)
     }
 
     [Fact]
+    public void Permissions_on_a_name_with_a_blank_are_saved_and_a_failed_save_shows_the_error()
+    {
+        var browser = WithUser("perms2", "o''hara");
+        browser.Query("CREATE TABLE [order items] ([a] [int] NULL)");
+        browser.Get("UserPermissions.aspx?UserName=o'hara");
+        browser.ClickImage("dlPermissions$ctl02$ibtnSelect");
+        browser.Click("btnSave");
+        Assert.Equal("EditUser.aspx?User=o%27hara", browser.MainFrameTarget);
+        browser.Get("UserPermissions.aspx?UserName=o'hara");
+        Assert.Contains("ctl02$ibtnSelect=checked", States(browser));
+        var other = new Browser(host);
+        other.Connect("perms2");
+        other.Query("DROP TABLE t1");
+        Assert.Contains("Cannot find the object &#39;t1&#39;", browser.Click("btnSave"));
+    }
+
+    [Fact]
     public void Roles_lists_the_fixed_database_roles()
     {
         var browser = new Browser(host);

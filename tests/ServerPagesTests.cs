@@ -22,6 +22,10 @@ public class ServerPagesTests(ConsoleHost host)
         string master = Regex.Match(html, @"__doPostBack\(&#39;([^&]*)&#39;,&#39;&#39;\)"">master<").Groups[1].Value;
         browser.Post(new(), master);
         Assert.Equal("SetDatabase.aspx?Catalog=master", browser.MainFrameTarget);
+        browser.Query("CREATE DATABASE [pat's]");
+        html = browser.Get("Databases.aspx");
+        browser.Post(new(), Regex.Match(html, @"__doPostBack\(&#39;([^&]*)&#39;,&#39;&#39;\)"">pat&#39;s<").Groups[1].Value);
+        Assert.Equal("SetDatabase.aspx?Catalog=pat%27s", browser.MainFrameTarget);
         browser.Post(new(), "lbtnLogins");
         Assert.Equal("Logins.aspx", browser.MainFrameTarget);
         browser.Post(new(), "lbtnServerRoles");
@@ -42,6 +46,10 @@ public class ServerPagesTests(ConsoleHost host)
         browser.ClickImage("ibtnDropDatabase");
         Assert.Equal("Default.aspx", browser.MainFrameTarget);
         Assert.DoesNotContain("sales", browser.Query("exec sp_helpdb"));
+        browser.Get("newdatabase.aspx");
+        browser.Post(new() { ["txtDBName"] = "sized", ["MaxSize"] = "radRestrict", ["txtMaxSize"] = "20", ["btnSave"] = "Save" }, null, "chkAutoGrow");
+        Assert.Contains("<td>20480 KB</td>", browser.Get("DatabaseProperties.aspx"));
+        Assert.Equal(2, Regex.Matches(Regex.Replace(browser.Query("select growth, maxsize from master..sysaltfiles where name like 'sized%'"), @"\s+", ""), "<td>0KB</td><td>20480KB</td>").Count);
     }
 
     [Fact]
@@ -51,7 +59,7 @@ public class ServerPagesTests(ConsoleHost host)
         browser.Get("newdatabase.aspx");
         Assert.Contains("Invalid size: 10;x", browser.Post(new() { ["txtDBName"] = "odd", ["txtInitSize"] = "10;x", ["btnSave"] = "Save" }));
         browser.Get("newdatabase.aspx");
-        Assert.Contains("Database 'master' already exists.", browser.Post(new() { ["txtDBName"] = "master", ["btnSave"] = "Save" }));
+        Assert.Contains("Database &#39;master&#39; already exists.", browser.Post(new() { ["txtDBName"] = "master", ["btnSave"] = "Save" }));
     }
 
     [Fact]
@@ -97,7 +105,7 @@ public class ServerPagesTests(ConsoleHost host)
         pat.Connect(user: "pat", password: "new");
         Assert.Contains("System Administrators", pat.Get("ServerRoles.aspx"));
         pat.Connect(user: "pat", password: "old");
-        Assert.Contains("Login failed for user 'pat'.", pat.Get("ServerRoles.aspx"));
+        Assert.Contains("Login failed for user &#39;pat&#39;.", pat.Get("ServerRoles.aspx"));
     }
 
     [Fact]

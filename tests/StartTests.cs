@@ -33,6 +33,6 @@ public class StartTests(ConsoleHost host)
     {
         var browser = new Browser(host);
         browser.Connect(password: "wrong");
-        Assert.Contains("Login failed for user 'sa'.", browser.Get("Logins.aspx"));
+        Assert.Contains("Login failed for user &#39;sa&#39;.", browser.Get("Logins.aspx"));
     }
 }

@@ -213,7 +213,7 @@ INSERT INTO syslanguages VALUES (0, 'mdy', 7, 'us_english', 'English', 'January,
             return proc(c, Arguments(m.Groups[2].Value));
         if ((m = Regex.Match(sql, @"^CREATE\s+DATABASE\s+" + Name + @"(.*)$", IC)).Success) return CreateDatabase(c, Unquote(m.Groups[1].Value), m.Groups[2].Value);
         if ((m = Regex.Match(sql, @"^DROP\s+DATABASE\s+" + Name + "$", IC)).Success) return DropDatabase(c, Unquote(m.Groups[1].Value));
-        if ((m = Regex.Match(sql, @"^CREATE\s+TABLE\s+" + Name + @"\s*\((.*)\)(?:\s*(?:ON|TEXTIMAGE_ON)\s+\[?\w+\]?)*$", IC)).Success) return CreateTable(c, Unquote(m.Groups[1].Value), m.Groups[2].Value);
+        if ((m = Regex.Match(sql, @"^CREATE\s+TABLE\s+" + Name + @"\s*\((.*)\)(?:\s*ON\s+\[?\w+\]?)?(?:\s*TEXTIMAGE_ON\s+\[?\w+\]?)?$", IC)).Success) return CreateTable(c, Unquote(m.Groups[1].Value), m.Groups[2].Value);
         if ((m = Regex.Match(sql, @"^CREATE\s+(VIEW|PROC|PROCEDURE)\s+" + Name + @"\s*(.*?)$", IC)).Success) return CreateModule(c, m.Groups[1].Value.ToUpperInvariant() == "VIEW" ? "V" : "P", Unquote(m.Groups[2].Value), m.Groups[3].Value, sql);
         if ((m = Regex.Match(sql, @"^DROP\s+(TABLE|VIEW|PROC|PROCEDURE)\s+" + Name + "$", IC)).Success) return Drop(c, m.Groups[1].Value.ToLowerInvariant(), Unquote(m.Groups[2].Value));
         if ((m = Regex.Match(sql, @"^(GRANT|DENY|REVOKE)\s+(\w+)\s+ON\s+" + Name + @"\s+(?:TO|FROM)\s+" + Name + "$", IC)).Success)
