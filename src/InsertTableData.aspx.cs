@@ -146,8 +146,9 @@ namespace SqlEntManager
 							
 							sFields += QuoteName(((Label)di.FindControl("lblColName")).Text);
 							// Each value, without the blanks around it, is a parameter; an empty box is NULL
+							string sValue = ((TextBox)c).Text.Trim();
 							sValues += "@p" + alValues.Count;
-							alValues.Add(((TextBox)c).Text.Trim().Length > 0 ? (object)((TextBox)c).Text.Trim() : DBNull.Value);
+							alValues.Add(sValue.Length > 0 ? (object)sValue : DBNull.Value);
 						}
 					}
 				}	
