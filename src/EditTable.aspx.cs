@@ -34,20 +34,18 @@ namespace SqlEntManager
 			SqlDBHandler myCon = (SqlDBHandler)Session["SqlDBHandler"];
 			DataTable columns = new DataTable("Columns");
 
-			string exceptionMessage;
-
 			try
 			{
 				DataTable dt = myCon.ExecDT("exec sp_columns '" + EscapeSql(Request["Table"].ToString()) + "'");
 
 				// Define the columns of the datatable
-				DataColumn myCol = columns.Columns.Add("name", typeof(string));
-				myCol = columns.Columns.Add("type", typeof(string));
-				myCol = columns.Columns.Add("length", typeof(Int32));
-				myCol = columns.Columns.Add("precision", typeof(Int32));
-				myCol = columns.Columns.Add("scale", typeof(Int32));
-				myCol = columns.Columns.Add("nullable", typeof(bool));
-				myCol = columns.Columns.Add("default", typeof(string));
+				columns.Columns.Add("name", typeof(string));
+				columns.Columns.Add("type", typeof(string));
+				columns.Columns.Add("length", typeof(Int32));
+				columns.Columns.Add("precision", typeof(Int32));
+				columns.Columns.Add("scale", typeof(Int32));
+				columns.Columns.Add("nullable", typeof(bool));
+				columns.Columns.Add("default", typeof(string));
 
 				// Load the table with the good stuff
 				foreach (DataRow row in dt.Rows)
@@ -57,7 +55,6 @@ namespace SqlEntManager
 			}
 			catch (Exception innerEx)
 			{
-				exceptionMessage = innerEx.Message;
 				Response.Write(MsgHandlers.DisplayError(innerEx));
 				Response.End();
 			}
@@ -110,19 +107,17 @@ namespace SqlEntManager
 			SqlDBHandler myCon = (SqlDBHandler)Session["SqlDBHandler"];
 			DataTable columns = new DataTable("DataTypes");
 
-			string exceptionMessage;
-
 			try
 			{
 				DataTable dt = myCon.ExecDT("select name, xtype, length, xprec, xscale, allownulls from systypes");
 
 				// Define the columns of the datatable
-				DataColumn myCol = columns.Columns.Add("name", typeof(string));
-				myCol = columns.Columns.Add("xtype", typeof(int));
-				myCol = columns.Columns.Add("length", typeof(Int32));
-				myCol = columns.Columns.Add("xprec", typeof(Int32));
-				myCol = columns.Columns.Add("xscale", typeof(Int32));
-				myCol = columns.Columns.Add("allownulls", typeof(bool));
+				columns.Columns.Add("name", typeof(string));
+				columns.Columns.Add("xtype", typeof(int));
+				columns.Columns.Add("length", typeof(Int32));
+				columns.Columns.Add("xprec", typeof(Int32));
+				columns.Columns.Add("xscale", typeof(Int32));
+				columns.Columns.Add("allownulls", typeof(bool));
 
 				// Load the table with the good stuff
 				foreach (DataRow row in dt.Rows)
@@ -132,7 +127,6 @@ namespace SqlEntManager
 			}
 			catch (Exception innerEx)
 			{
-				exceptionMessage = innerEx.Message;
 				Response.Write(MsgHandlers.DisplayError(innerEx));
 				Response.End();
 			}

@@ -41,9 +41,9 @@ namespace SqlEntManager
 
                     // Create a table to hold the Stored Procedure names
                     oStoredProcs = new DataTable("StoredProcs");
-                    DataColumn oColumn = oStoredProcs.Columns.Add("PROCEDURE_NAME", typeof(string));
-                    oColumn = oStoredProcs.Columns.Add("PROCEDURE_OWNER", typeof(string));
-                    oColumn = oStoredProcs.Columns.Add("PROCEDURE_TYPE", typeof(string));
+                    oStoredProcs.Columns.Add("PROCEDURE_NAME", typeof(string));
+                    oStoredProcs.Columns.Add("PROCEDURE_OWNER", typeof(string));
+                    oStoredProcs.Columns.Add("PROCEDURE_TYPE", typeof(string));
 
                     // Go through the stored procedures and only store the name, owner and type
                     foreach (DataRow oRow in oAllSPROCS.Rows)

@@ -22,20 +22,19 @@ namespace SqlEntManager
 			if (!IsPostBack)
 			{
 				DataTable dt = new DataTable("Fields");
-				DataColumn dc;
 				
-				dc = dt.Columns.Add("id",typeof(System.String));
-				dc = dt.Columns.Add("pk",typeof(System.String));
-				dc = dt.Columns.Add("name",typeof(System.String));
-				dc = dt.Columns.Add("type",typeof(System.String));
-				dc = dt.Columns.Add("length",typeof(System.String));
-				dc = dt.Columns.Add("precision",typeof(System.String));
-				dc = dt.Columns.Add("scale",typeof(System.String));
-				dc = dt.Columns.Add("nullable",typeof(System.String));
-				dc = dt.Columns.Add("default",typeof(System.String));
-				dc = dt.Columns.Add("identity",typeof(System.String));
-				dc = dt.Columns.Add("seed",typeof(System.String));
-				dc = dt.Columns.Add("increment",typeof(System.String));
+				dt.Columns.Add("id",typeof(System.String));
+				dt.Columns.Add("pk",typeof(System.String));
+				dt.Columns.Add("name",typeof(System.String));
+				dt.Columns.Add("type",typeof(System.String));
+				dt.Columns.Add("length",typeof(System.String));
+				dt.Columns.Add("precision",typeof(System.String));
+				dt.Columns.Add("scale",typeof(System.String));
+				dt.Columns.Add("nullable",typeof(System.String));
+				dt.Columns.Add("default",typeof(System.String));
+				dt.Columns.Add("identity",typeof(System.String));
+				dt.Columns.Add("seed",typeof(System.String));
+				dt.Columns.Add("increment",typeof(System.String));
 
 				for(int i=0;i<64;i++)
 					dt.Rows.Add(new object[12] {i.ToString(),"","","","","","","","","","",""});
@@ -53,25 +52,21 @@ namespace SqlEntManager
 			// Create the DataTable
 			DataTable dt = new DataTable("DataTypes");
 			DataTable dtTypes;
-			DataColumn dc;
-			DataRow dr;
-			string sTest;
 			
 			try
 			{
 				dtTypes = sqlHandler.ExecDT(@"select name, xtype, length, xprec, xscale, allownulls from master..systypes");
 				
 				
-				dc = dt.Columns.Add("name",typeof(System.String));
-				dc = dt.Columns.Add("xtype",typeof(System.Int32));
-				dc = dt.Columns.Add("length",typeof(System.Int32));
-				dc = dt.Columns.Add("xprec",typeof(System.Int32));
-				dc = dt.Columns.Add("xscale",typeof(System.Int32));
-				dc = dt.Columns.Add("allownulls",typeof(System.Boolean));
+				dt.Columns.Add("name",typeof(System.String));
+				dt.Columns.Add("xtype",typeof(System.Int32));
+				dt.Columns.Add("length",typeof(System.Int32));
+				dt.Columns.Add("xprec",typeof(System.Int32));
+				dt.Columns.Add("xscale",typeof(System.Int32));
+				dt.Columns.Add("allownulls",typeof(System.Boolean));
 				
-				foreach(DataRow typeRow in dtTypes.Rows)
+				foreach(DataRow dr in dtTypes.Rows)
 				{
-					dr = typeRow;
 					dt.Rows.Add(new object[6] { dr["name"].ToString() ,
 												  System.Convert.ToInt32(dr["xtype"].ToString()) ,
 												  System.Convert.ToInt32(dr["length"].ToString()),
@@ -82,7 +77,6 @@ namespace SqlEntManager
 			}
 			catch(Exception e)
 			{
-				sTest = e.Message;
 				Response.Write(MsgHandlers.DisplayError(e));
 				Response.End();
 			}
@@ -287,9 +281,6 @@ namespace SqlEntManager
 					{
 						for(int j = 0; j < dlFields.Items[i].Controls.Count ; j++)
 						{
-							string sTest = dlFields.Items[i].Controls[j].ClientID;
-
-
 							if(dlFields.Items[i].Controls[j].ClientID.IndexOf("txtColName",0) != -1)
 							{
 								TextBox txtColName = (TextBox)dlFields.Items[i].FindControl("txtColName");

@@ -130,7 +130,6 @@ namespace SqlEntManager
 
             catch  (Exception ex)
             {
-                string sError = ex.Message;
                 Response.Write(MsgHandlers.DisplayError(ex));
                 Response.End();
             }

@@ -43,7 +43,7 @@ namespace SqlEntManager
                     myDT = new DataTable("StoredProcs");
 
                     // Define the columns of the datatable
-                    DataColumn myCol = myDT.Columns.Add("PROC_NAME", typeof(string));
+                    myDT.Columns.Add("PROC_NAME", typeof(string));
 
                     foreach (DataRow row in procs.Rows)
                     {
