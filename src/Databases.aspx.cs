@@ -49,7 +49,7 @@ namespace SqlEntManager
 
                 // Insert the Databases into the Cache
                 HttpContext.Current.Cache.Add(DATABASES_DATASET_CACHE_KEY + Session.SessionID,     // Add the session's variable to the cache
-                                                (DataTable)oDatabases,         // attach the datatable
+                                                oDatabases,                    // attach the datatable
                                                 null,                          // no dependencies
                                                 DateTime.Now.AddMinutes(5),    // Cached for 5 mins.
                                                 TimeSpan.Zero,                 // No sliding expiration

@@ -53,7 +53,7 @@ namespace SqlEntManager
 						// Loop through the dt and look for server rolemembers for the current login and select thier checkbox
 						foreach (ListItem cb in chkRoles.Items)
 						{
-							users = myCon.ExecDT("exec sp_helpsrvrolemember '" + EscapeSql(cb.Value.ToString()) + "'");
+							users = myCon.ExecDT("exec sp_helpsrvrolemember '" + EscapeSql(cb.Value) + "'");
 							foreach (DataRow rowMembers in users.Rows)
 							{
 								if (String.Compare(rowMembers["MemberName"].ToString(), this.LoginName, true) == 0)
@@ -65,13 +65,13 @@ namespace SqlEntManager
 						}
 						users = myCon.ExecDT("exec sp_helplogins '" + EscapeSql(this.LoginName) + "'");
 
-						this.Database = Convert.IsDBNull(users.Rows[0]["DefDBName"].ToString()) ? "" : users.Rows[0]["DefDBName"].ToString();
-						this.Language = Convert.IsDBNull(users.Rows[0]["DefLangName"].ToString()) ? "" : users.Rows[0]["DefLangName"].ToString();
+						this.Database = Convert.IsDBNull(users.Rows[0]["DefDBName"]) ? "" : users.Rows[0]["DefDBName"].ToString();
+						this.Language = Convert.IsDBNull(users.Rows[0]["DefLangName"]) ? "" : users.Rows[0]["DefLangName"].ToString();
 
 						// Look in the combo box and find the current value and select it
 						foreach (ListItem li in cboDBNames.Items)
 						{
-							if (String.Compare(li.Value.ToString(), this.Database, true) == 0)
+							if (String.Compare(li.Value, this.Database, true) == 0)
 							{
 								li.Selected = true;
 								break;
@@ -79,7 +79,7 @@ namespace SqlEntManager
 						}
 						foreach (ListItem li in cboLanguages.Items)
 						{
-							if (String.Compare(li.Value.ToString(), this.Language, true) == 0)
+							if (String.Compare(li.Value, this.Language, true) == 0)
 							{
 								li.Selected = true;
 								break;
@@ -129,11 +129,11 @@ namespace SqlEntManager
 				{
 					if (cb.Selected)
 					{
-						myCon.ExecNonQuery("exec sp_addsrvrolemember '" + EscapeSql(this.LoginName) + "', '" + EscapeSql(cb.Value.ToString()) + "'");
+						myCon.ExecNonQuery("exec sp_addsrvrolemember '" + EscapeSql(this.LoginName) + "', '" + EscapeSql(cb.Value) + "'");
 					}
 					else
 					{
-						myCon.ExecNonQuery("exec sp_dropsrvrolemember '" + EscapeSql(this.LoginName) + "', '" + EscapeSql(cb.Value.ToString()) + "'");
+						myCon.ExecNonQuery("exec sp_dropsrvrolemember '" + EscapeSql(this.LoginName) + "', '" + EscapeSql(cb.Value) + "'");
 					}
 				}
 

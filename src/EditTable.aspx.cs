@@ -50,7 +50,7 @@ namespace SqlEntManager
 				// Load the table with the good stuff
 				foreach (DataRow row in dt.Rows)
 				{
-					columns.Rows.Add(new object[] { row["column_name"].ToString(), row["type_name"].ToString(), Convert.ToInt32(row["length"].ToString()), Convert.ToInt32(row["precision"].ToString()), Convert.IsDBNull(row["scale"]) ? 0 : Convert.ToInt32(row["scale"].ToString()), row["nullable"].ToString() == "1" ? true : false, Convert.IsDBNull(row["column_def"]) ? String.Empty : row["column_def"].ToString() });
+					columns.Rows.Add(new object[] { row["column_name"].ToString(), row["type_name"].ToString(), Convert.ToInt32(row["length"].ToString()), Convert.ToInt32(row["precision"].ToString()), Convert.IsDBNull(row["scale"]) ? 0 : Convert.ToInt32(row["scale"].ToString()), row["nullable"].ToString() == "1", Convert.IsDBNull(row["column_def"]) ? String.Empty : row["column_def"].ToString() });
 				}
 			}
 			catch (Exception innerEx)

@@ -99,7 +99,7 @@ namespace SqlEntManager
 					{
 						if (cb.Selected)
 						{
-							myCon.ExecNonQuery("exec sp_addsrvrolemember '" + EscapeSql(this.LoginName) + "', '" + EscapeSql(cb.Value.ToString()) + "'");
+							myCon.ExecNonQuery("exec sp_addsrvrolemember '" + EscapeSql(this.LoginName) + "', '" + EscapeSql(cb.Value) + "'");
 						}
 					}
 					this.Page.RegisterClientScriptBlock( "frameTargetSet", "<SCRIPT language=JavaScript>\nparent.frames[\"MainFrame\"].location = 'Logins.aspx';\n</SCRIPT>" );

@@ -73,8 +73,8 @@ namespace SqlEntManager
                             // followed by one separator character and the object name.
                             // The Command argument holds the right and its state, eg SELECT_GRANT, SELECT_REVOKE or SELECT_EMPTY.
 
-                            string sCName = ((ImageButton)oCTL).CommandName.ToString();
-                            string sCArgs = ((ImageButton)oCTL).CommandArgument.ToString();
+                            string sCName = ((ImageButton)oCTL).CommandName;
+                            string sCArgs = ((ImageButton)oCTL).CommandArgument;
 
                             string sTableName = sCName.Substring(2, sCName.Length - 2);
                             string sPermissionType = sCArgs.Substring(sCArgs.IndexOf("_") + 1, sCArgs.Length - ((sCArgs.IndexOf("_") + 1)));
@@ -178,7 +178,7 @@ namespace SqlEntManager
         protected void ibtnClick(Object sender, CommandEventArgs e)
         {
             // Parse the Command Argument to find out what to do
-            string sCArg = ((ImageButton)sender).CommandArgument.ToString();
+            string sCArg = ((ImageButton)sender).CommandArgument;
             string sPermissionType = sCArg.Substring(sCArg.IndexOf("_") + 1, sCArg.Length - ((sCArg.IndexOf("_") + 1)));
             string sValue = sCArg.Substring(0, sCArg.IndexOf("_"));
 

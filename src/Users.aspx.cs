@@ -22,7 +22,7 @@ namespace SqlEntManager
 				SqlDBHandler myCon = (SqlDBHandler)Session["SqlDBHandler"];
 				try
 				{
-					dlUsers.DataSource = myCon.ExecDT("exec sp_helpuser");;
+					dlUsers.DataSource = myCon.ExecDT("exec sp_helpuser");
 					dlUsers.DataBind();
 				}
 				catch(Exception ex)

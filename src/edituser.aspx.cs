@@ -49,13 +49,13 @@ namespace SqlEntManager
 
 						foreach (ListItem item in lchkRoles.Items)
 						{
-							if(string.Compare(item.Value.ToString(), "public", true) == 0)
+							if(string.Compare(item.Value, "public", true) == 0)
 							{
 								item.Selected = true;
 							}
 							else
 							{
-								dt = sqlDBHandler.ExecDT("exec sp_helprolemember '" + Quote(item.Value.ToString()) + "'");
+								dt = sqlDBHandler.ExecDT("exec sp_helprolemember '" + Quote(item.Value) + "'");
 								foreach (DataRow member in dt.Rows)
 								{
 									if(string.Compare(member["MemberName"].ToString(), m_sUserName, true) == 0)
@@ -130,10 +130,10 @@ namespace SqlEntManager
 				foreach (ListItem item in lchkRoles.Items)
 				{
 					if(item.Selected
-						&& string.Compare(item.Value.ToString(), "public", true) != 0 
+						&& string.Compare(item.Value, "public", true) != 0 
 						&& string.Compare(m_sUserName, "dbo", true) != 0)
 						sqlDBHandler.ExecNonQuery("exec sp_addrolemember '" + 
-							Quote(item.Value.ToString()) + "', '" + Quote(m_sUserName) + "'");
+							Quote(item.Value) + "', '" + Quote(m_sUserName) + "'");
 				}
 			}
 			catch(Exception ex)

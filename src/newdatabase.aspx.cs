@@ -118,7 +118,7 @@ namespace SqlEntManager
 
 				sqlDBHandler.ExecNonQuery(strSQL);
 
-				((SqlDBHandler)Session["SqlDBHandler"]).Catalog = this.txtDBName.Text;
+				sqlDBHandler.Catalog = this.txtDBName.Text;
 
 				this.Page.RegisterClientScriptBlock("frameTargetSet", "<SCRIPT language=JavaScript>\n" +
 					"parent.frames[\"MainFrame\"].location = 'DatabaseProperties.aspx';\n" +
