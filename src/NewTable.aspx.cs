@@ -230,7 +230,7 @@ namespace SqlEntManager
 						CheckBox chkPK = (CheckBox)dlFields.Controls[0].FindControl("chkPKFR");
 						DropDownList cboType = (DropDownList)dlFields.Controls[0].FindControl("cboTypeFR");
 						TextBox txtLength = (TextBox)dlFields.Controls[0].FindControl("txtLengthFR");
-						TextBox txtPercision = (TextBox)dlFields.Controls[0].FindControl("txtPrecisionFR");
+						TextBox txtPrecision = (TextBox)dlFields.Controls[0].FindControl("txtPrecisionFR");
 						TextBox txtScale = (TextBox)dlFields.Controls[0].FindControl("txtScaleFR");
 						CheckBox chkNull = (CheckBox)dlFields.Controls[0].FindControl("chkNullFR");
 						TextBox txtDF = (TextBox)dlFields.Controls[0].FindControl("txtDefaultFR");
@@ -243,7 +243,7 @@ namespace SqlEntManager
 							case 108:	//numeric
 							case 106:	//decimal
 								{
-									sFields += QuoteName(txtName.Text) + " [" + cboType.SelectedItem.Text + "](" + Convert.ToInt32(txtPercision.Text) + "," + Convert.ToInt32(txtScale.Text) + ")" ;
+									sFields += QuoteName(txtName.Text) + " [" + cboType.SelectedItem.Text + "](" + Convert.ToInt32(txtPrecision.Text) + "," + Convert.ToInt32(txtScale.Text) + ")" ;
 									break;
 								}
 							case 165:	//varbinary

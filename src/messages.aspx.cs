@@ -6,7 +6,7 @@ namespace SqlEntManager
 	using System.Web.UI;
 
 	/// <summary>
-	///		Summary description for MsgHanlders.
+	///		Summary description for MsgHandlers.
 	/// </summary>
 	public class MsgHandlers
 	{
