@@ -53,7 +53,7 @@ namespace SqlEntManager
 
         protected void btnSave_Click(object sender, System.EventArgs e)
         {
-            string  sValue;
+            string  sObjectType;
             SqlDBHandler    oSqlDBHandler = (SqlDBHandler)Session["SqlDBHandler"];
 
             try
@@ -76,47 +76,47 @@ namespace SqlEntManager
                             string sCName = ((ImageButton)oCTL).CommandName;
                             string sCArgs = ((ImageButton)oCTL).CommandArgument;
 
-                            string sTableName = sCName.Substring(2, sCName.Length - 2);
+                            string sObjectName = sCName.Substring(2, sCName.Length - 2);
                             string sPermissionType = sCArgs.Substring(sCArgs.IndexOf("_") + 1, sCArgs.Length - ((sCArgs.IndexOf("_") + 1)));
 
-                            sValue = sCName.Substring(0, 1);
+                            sObjectType = sCName.Substring(0, 1);
                             string sRight = sCArgs.Substring(0, sCArgs.IndexOf("_"));
 
                             // User Rights
-                            if ((string.Compare("U",  sValue, true) == 0) || (string.Compare("V", sValue, true) == 0))   // Its a Table or a View
+                            if ((string.Compare("U",  sObjectType, true) == 0) || (string.Compare("V", sObjectType, true) == 0))   // Its a Table or a View
                             {
                                 // Did the user select one of the optioned modification options?
                                 if ((string.Compare("Select", sRight, true) == 0) || (string.Compare("Insert", sRight, true) == 0) || (string.Compare("Update", sRight, true) == 0) || (string.Compare("Delete", sRight, true) == 0) || (string.Compare("References", sRight, true) == 0))
                                 {
                                     if (string.Compare("GRANT", sPermissionType, true) == 0)
                                     {
-                                        oSqlDBHandler.ExecNonQuery("grant " + sRight + " on " + QuoteIdentifier(sTableName) + " to " + QuoteIdentifier(Request["UserName"].ToString()));
+                                        oSqlDBHandler.ExecNonQuery("grant " + sRight + " on " + QuoteIdentifier(sObjectName) + " to " + QuoteIdentifier(Request["UserName"].ToString()));
                                     }
                                     else if (string.Compare("REVOKE", sPermissionType, true) == 0)
                                     {
-                                        oSqlDBHandler.ExecNonQuery("deny " + sRight + " on " + QuoteIdentifier(sTableName) + " to " + QuoteIdentifier(Request["UserName"].ToString()));
+                                        oSqlDBHandler.ExecNonQuery("deny " + sRight + " on " + QuoteIdentifier(sObjectName) + " to " + QuoteIdentifier(Request["UserName"].ToString()));
                                     }
                                     else
                                     {
-                                        oSqlDBHandler.ExecNonQuery("revoke " + sRight + " on " + QuoteIdentifier(sTableName) + " to " + QuoteIdentifier(Request["UserName"].ToString()));
+                                        oSqlDBHandler.ExecNonQuery("revoke " + sRight + " on " + QuoteIdentifier(sObjectName) + " to " + QuoteIdentifier(Request["UserName"].ToString()));
                                     }
                                 }
                             }
-                            else if (string.Compare("P", sValue, true) == 0)   // Its a Stored Proc
+                            else if (string.Compare("P", sObjectType, true) == 0)   // Its a Stored Proc
                             {
                                 if (string.Compare("Execute", sRight, true) == 0)
                                 {
                                     if (string.Compare("GRANT", sPermissionType, true) == 0)
                                     {
-                                        oSqlDBHandler.ExecNonQuery("grant " + sRight + " on " + QuoteIdentifier(sTableName) + " to " + QuoteIdentifier(Request["UserName"].ToString()));
+                                        oSqlDBHandler.ExecNonQuery("grant " + sRight + " on " + QuoteIdentifier(sObjectName) + " to " + QuoteIdentifier(Request["UserName"].ToString()));
                                     }
                                     else if (string.Compare("REVOKE", sPermissionType, true) == 0)
                                     {
-                                        oSqlDBHandler.ExecNonQuery("deny " + sRight + " on " + QuoteIdentifier(sTableName) + " to " + QuoteIdentifier(Request["UserName"].ToString()));
+                                        oSqlDBHandler.ExecNonQuery("deny " + sRight + " on " + QuoteIdentifier(sObjectName) + " to " + QuoteIdentifier(Request["UserName"].ToString()));
                                     }
                                     else
                                     {
-                                        oSqlDBHandler.ExecNonQuery("revoke " + sRight + " on " + QuoteIdentifier(sTableName) + " to " + QuoteIdentifier(Request["UserName"].ToString()));
+                                        oSqlDBHandler.ExecNonQuery("revoke " + sRight + " on " + QuoteIdentifier(sObjectName) + " to " + QuoteIdentifier(Request["UserName"].ToString()));
                                     }
                                 }
                             }
@@ -180,21 +180,21 @@ namespace SqlEntManager
             // Parse the Command Argument to find out what to do
             string sCArg = ((ImageButton)sender).CommandArgument;
             string sPermissionType = sCArg.Substring(sCArg.IndexOf("_") + 1, sCArg.Length - ((sCArg.IndexOf("_") + 1)));
-            string sValue = sCArg.Substring(0, sCArg.IndexOf("_"));
+            string sRight = sCArg.Substring(0, sCArg.IndexOf("_"));
 
             if (string.Compare(sPermissionType, "GRANT", true) == 0)
             {
-                 ((ImageButton)sender).CommandArgument = sValue + "_REVOKE";
+                 ((ImageButton)sender).CommandArgument = sRight + "_REVOKE";
                  ((ImageButton)sender).ImageUrl = "images/permissions_redx.gif";
             }
             else if (string.Compare(sPermissionType, "REVOKE", true) == 0)
             {
-                 ((ImageButton)sender).CommandArgument = sValue + "_EMPTY";
+                 ((ImageButton)sender).CommandArgument = sRight + "_EMPTY";
                  ((ImageButton)sender).ImageUrl = "images/permissions_unchecked.gif";
             }
             else
             {
-                 ((ImageButton)sender).CommandArgument = sValue + "_GRANT";
+                 ((ImageButton)sender).CommandArgument = sRight + "_GRANT";
                  ((ImageButton)sender).ImageUrl = "images/permissions_checked.gif";
             }
         } 
