@@ -13,6 +13,7 @@
 						<ItemTemplate>
 							<asp:Label id="lblColName" runat="server" Text='<%# DataBinder.Eval(Container.DataItem, "COLUMN_NAME") %>'></asp:Label></td><td><%# GetDataType(DataBinder.Eval(Container.DataItem, "TYPE_NAME").ToString()) %></td><td>
 							<asp:TextBox id="txtValue" runat="server" Text='<%# GetData(DataBinder.Eval(Container.DataItem, "TYPE_NAME").ToString(), DataBinder.Eval(Container.DataItem, "COLUMN_DEF").ToString()) %>'></asp:TextBox>
+							<asp:Label id="lblDefault" runat="server" Visible="False" Text='<%# GetData(DataBinder.Eval(Container.DataItem, "TYPE_NAME").ToString(), DataBinder.Eval(Container.DataItem, "COLUMN_DEF").ToString()) %>'></asp:Label>
 						</ItemTemplate>
 					</asp:DataList>
 					<asp:Button id="btnInsert" runat="server" Text="Insert" OnClick="btnInsert_Click"></asp:Button>

@@ -133,7 +133,8 @@ namespace SqlEntManager
 				{
 					if(String.Compare(c.GetType().ToString(),"System.Web.UI.WebControls.TextBox",true)==0)
 					{
-						if(((TextBox)c).Text.IndexOf("Identity",0)==-1)
+						// A box that still holds the default shown for its column is left out, so the column takes that default
+						if(((TextBox)c).Text.IndexOf("Identity",0)==-1 && ((TextBox)c).Text.Trim() != ((Label)di.FindControl("lblDefault")).Text.Trim())
 						{
 							if(sFields != null)
 							{
@@ -159,7 +160,7 @@ namespace SqlEntManager
 
 			try
 			{
-				sqlHandler.ExecNonQuery("insert into " + QuoteName(Request["Table"].ToString()) + " (" + sFields + ") values (" + sValues + ")", alValues.ToArray());
+				sqlHandler.ExecNonQuery("insert into " + QuoteName(Request["Table"].ToString()) + (sFields == null ? " default values" : " (" + sFields + ") values (" + sValues + ")"), alValues.ToArray());
 				this.Page.RegisterClientScriptBlock("frameTargetSet","<SCRIPT language=JavaScript>\nparent.frames[\"MainFrame\"].location = 'TableProperties.aspx?Table=" + HttpUtility.UrlEncode(Request["Table"].ToString()).Replace("'", "%27") + "';\n</SCRIPT>");
 			}
 			catch(Exception ex)

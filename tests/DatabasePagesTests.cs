@@ -88,6 +88,10 @@ public class DatabasePagesTests(ConsoleHost host)
         browser.Get("InsertTableData.aspx?Table=bob's");
         browser.Post(new() { ["dlInsertData$ctl00$txtValue"] = "1", ["btnInsert"] = "Insert" });
         Assert.Equal("TableProperties.aspx?Table=bob%27s", browser.MainFrameTarget);
+        browser.Query("CREATE TABLE Ev ([ID] [int] IDENTITY (1,1) NOT NULL , [Name] [nvarchar] (20) NULL , [At] [datetime] NULL DEFAULT (getdate())) ON [PRIMARY]");
+        browser.Get("InsertTableData.aspx?Table=Ev");
+        browser.Post(new() { ["dlInsertData$ctl01$txtValue"] = "first", ["btnInsert"] = "Insert" });
+        Assert.Matches(@"<td>first</td><td>\d{4}-\d\d-\d\d\d\d:\d\d", Regex.Replace(browser.Query("select * from Ev"), @"\s+", ""));
         Assert.Contains("Invalid object name &#39;nothere&#39;.", browser.Query("select * from nothere"));
     }
 

@@ -110,6 +110,7 @@ INSERT INTO syslanguages VALUES (0, 'mdy', 7, 'us_english', 'English', 'January,
     {
         var c = new SqliteConnection("Data Source=" + FileOf(db) + ";Pooling=False");
         c.Open();
+        c.CreateFunction("getdate", () => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
         Run(c, null, "PRAGMA journal_mode=WAL");
         if (db != "master") Run(c, null, "ATTACH DATABASE @p0 AS master", FileOf("master"));
         return c;
