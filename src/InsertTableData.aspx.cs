@@ -133,8 +133,10 @@ namespace SqlEntManager
 				{
 					if(String.Compare(c.GetType().ToString(),"System.Web.UI.WebControls.TextBox",true)==0)
 					{
+						// Each value, without the blanks around it, is a parameter; an empty box is NULL
+						string sValue = ((TextBox)c).Text.Trim();
 						// A box that still holds the default shown for its column is left out, so the column takes that default
-						if(((TextBox)c).Text.IndexOf("Identity",0)==-1 && ((TextBox)c).Text.Trim() != ((Label)di.FindControl("lblDefault")).Text.Trim())
+						if(((TextBox)c).Text.IndexOf("Identity",0)==-1 && sValue != ((Label)di.FindControl("lblDefault")).Text.Trim())
 						{
 							if(sFields != null)
 							{
@@ -146,8 +148,6 @@ namespace SqlEntManager
 							}
 							
 							sFields += QuoteName(((Label)di.FindControl("lblColName")).Text);
-							// Each value, without the blanks around it, is a parameter; an empty box is NULL
-							string sValue = ((TextBox)c).Text.Trim();
 							sValues += "@p" + alValues.Count;
 							alValues.Add(sValue.Length > 0 ? (object)sValue : DBNull.Value);
 						}
